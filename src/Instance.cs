@@ -1,0 +1,50 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace WLangage.Runtime
+{
+	/// <summary>
+	/// Représente une instance de VM après initialisation.
+	/// </summary>
+	public class Instance : IDisposable
+	{
+		private int m_HandleContexte;
+
+		unsafe private void* m_HandleObjet;
+
+		unsafe public void* GetHandleObjetWL()
+		{
+			return m_HandleObjet;
+		}
+
+		unsafe internal Instance(int handle_contexte_assemblage, void* handle_objet)
+		{
+			m_HandleContexte = handle_contexte_assemblage;
+			m_HandleObjet = handle_objet;
+		}
+
+		unsafe private void ReleaseObjet()
+		{
+			if (Module1.ark != null && *(byte*)Module1.ark == 0)
+			{
+				Module1.ckq(Module1.ark, m_HandleContexte, m_HandleObjet);
+			}
+			GC.KeepAlive(this);
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(((object)this));
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		{
+			if (A_0)
+			{
+				ReleaseObjet();
+			}
+		}
+	}
+}

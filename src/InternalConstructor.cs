@@ -1,0 +1,6 @@
+namespace WLangage.Runtime
+{
+	public class InternalConstructor
+	{
+	}
+}

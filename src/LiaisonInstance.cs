@@ -1,0 +1,79 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace WLangage.Runtime
+{
+	/// <summary>
+	/// Représente une instance de VM après initialisation.
+	/// </summary>
+	public class LiaisonInstance : IDisposable
+	{
+		private int m_HandleContexte;
+
+		unsafe private void* m_HandleObjetWL;
+
+		unsafe public void* GetHandleObjetWL()
+		{
+			return m_HandleObjetWL;
+		}
+
+		public static void xThrowVMError()
+		{
+		}
+
+		public static int nInitWDL(string psVM, string psWDL, int nFlags, int nLanguage)
+		{
+			return Environment.CreateAssemblyContext(psVM, psWDL, nLanguage).ContextHandle;
+		}
+
+		public static int nRunWDL(string psVM, string psWDL, int nFlags, int nLanguage, string psWDP)
+		{
+			return Environment.Execute(psVM, psWDL, nLanguage, psWDP);
+		}
+
+		public static void TermVM()
+		{
+			Environment.Terminate();
+		}
+
+		unsafe public static void PrepareAppel()
+		{
+			Module1.ckp(Module1.aqt);
+		}
+
+		unsafe public static void TermineAppel()
+		{
+			Module1.ckp(Module1.aqt);
+		}
+
+		unsafe private LiaisonInstance(int handle_contexte_assemblage, void* handle_objet_WL)
+		{
+			m_HandleContexte = handle_contexte_assemblage;
+			m_HandleObjetWL = handle_objet_WL;
+		}
+
+		unsafe private void ReleaseObjetWL()
+		{
+			if (Module1.ark != null && *(byte*)Module1.ark == 0)
+			{
+				Module1.ckq(Module1.ark, m_HandleContexte, m_HandleObjetWL);
+			}
+			GC.KeepAlive(this);
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(((object)this));
+		}
+		
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		{
+			if (A_0)
+			{
+				ReleaseObjetWL();
+			}
+		}
+	}
+}

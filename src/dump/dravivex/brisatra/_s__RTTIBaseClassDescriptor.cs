@@ -1,0 +1,8 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+[StructLayout(LayoutKind.Sequential, Size = 36), UnsafeValueType, NativeCppClass]
+internal struct _s__RTTIBaseClassDescriptor
+{
+	private int data;
+}

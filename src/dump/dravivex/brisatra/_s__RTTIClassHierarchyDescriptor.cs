@@ -1,0 +1,8 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+[StructLayout(LayoutKind.Sequential, Size = 20), NativeCppClass]
+internal struct _s__RTTIClassHierarchyDescriptor
+{
+	private int data;
+}
