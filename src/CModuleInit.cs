@@ -11,6 +11,8 @@ internal class CModuleInit : IDisposable
 	public static CModuleInit gpclModuleInit = new CModuleInit();
 	#pragma warning restore 169
 
+	static CModuleInit() { }
+
 	public CModuleInit()
 	{
 		Module1.gInitModule();

@@ -23,6 +23,16 @@ namespace WLangage.Runtime
 			return Marshalling.GetValeurRetour(m_Parametres, type_retour, m_VM);
 		}
 		
+		unsafe protected void AddParameter(object value)
+		{
+			Module1.AddNativeValue(m_Parametres, value, m_VM);
+		}
+
+		unsafe protected void ReleaseAndDelete()
+		{
+			Module1.DeleteParamList(m_Parametres);
+		}
+
 		unsafe protected CommonParameters(IVMExterne* vm)
 		{
 			m_VM = vm;

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Text;
 using System.Runtime.CompilerServices;
 using VM.Externe;
 
@@ -23,6 +25,31 @@ namespace WLangage.Runtime
 				m_ContexteExecutionGlobal = new ExecutionContext(Module1.ckn(Module1.ark));
 			}
 			return m_ContexteExecutionGlobal;
+		}
+
+		unsafe internal static AssemblyContext CreateAssemblyContext(string psVM, string psWDL, int nLanguage)
+		{
+			Module1.LoadVM(Module1.ark, psVM);
+			int handle;
+			fixed (byte* pWDL = Encoding.UTF8.GetBytes(psWDL + "\0"))
+			{
+				handle = ((delegate* unmanaged<byte*, int, int>)Module1.GetVMExport(Module1.ark, "wdvm_Ouvre"))(pWDL, nLanguage);
+			}
+			if (handle == 0)
+			{
+				throw new FileNotFoundException("The WDL library cannot be opened: " + psWDL, psWDL);
+			}
+			*(byte*)Module1.ark = 0;
+			return new AssemblyContext(handle);
+		}
+
+		unsafe internal static int Execute(string psVM, string psWDL, int nLanguage, string psWDP)
+		{
+			Module1.LoadVM(Module1.ark, psVM);
+			fixed (byte* pWDL = Encoding.UTF8.GetBytes(psWDL + "\0"), pWDP = Encoding.UTF8.GetBytes(psWDP + "\0"))
+			{
+				return ((delegate* unmanaged<byte*, int, byte*, int>)Module1.GetVMExport(Module1.ark, "wdvm_Execute"))(pWDL, nLanguage, pWDP);
+			}
 		}
 
 		unsafe public static void Terminate()

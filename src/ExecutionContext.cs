@@ -1,3 +1,4 @@
+using System;
 using VM.Externe;
 
 namespace WLangage.Runtime
@@ -12,6 +13,17 @@ namespace WLangage.Runtime
 		unsafe internal ExecutionContext(IContexteExecution* contexte_execution)
 		{
 			m_ContexteExecution = contexte_execution;
+		}
+
+		unsafe public Parameters CreateParameters()
+		{
+			return new Parameters((IVMExterne*)Module1.ark);
+		}
+
+		unsafe internal object ExecuteDelegate(void* delegue, Parameters parameters, Type p_return_type)
+		{
+			Module1.ExecuteVM(m_ContexteExecution, delegue, null, parameters.m_Parametres);
+			return parameters.GetReturnValue(p_return_type);
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using VM.Externe;
 
 namespace WLangage.Runtime
 {
@@ -40,6 +41,11 @@ namespace WLangage.Runtime
 		unsafe public static void PrepareAppel()
 		{
 			Module1.ckp(Module1.aqt);
+		}
+
+		unsafe public static void AddParam(object oVal)
+		{
+			Module1.AddNativeValue(Module1.aqt, oVal, (IVMExterne*)Module1.ark);
 		}
 
 		unsafe public static void TermineAppel()

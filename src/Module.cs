@@ -65,29 +65,54 @@ internal partial class Module1
         [SuppressUnmanagedCodeSecurity()]
         public static extern unsafe void* EncodePointer(void* _Ptr);
 
-        [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity()]
-        internal extern static unsafe void DestroyNativeString(NativeString* p0);
+        internal static unsafe void DestroyNativeString(NativeString* p0)
+        {
+            Marshal.FreeHGlobal((IntPtr)p0->m_psz);
+            p0->m_psz = null;
+        }
 
-        [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity()]
-        internal extern static unsafe void* @new(ulong p0);
+        internal static unsafe void* @new(ulong p0)
+        {
+            return (void*)Marshal.AllocHGlobal((IntPtr)(long)p0);
+        }
 
-        [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity()]
-        internal extern static unsafe void DestroyTString(CTString* p0);
+        internal static unsafe void DestroyTString(CTString* p0)
+        {
+            DestroyNativeString((NativeString*)p0);
+        }
 
-        [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity()]
-        internal extern static unsafe void delete(void* p0, ulong p1);
+        internal static unsafe void delete(void* p0, ulong p1)
+        {
+            Marshal.FreeHGlobal((IntPtr)p0);
+        }
 
-        [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity()]
-        internal extern static unsafe void DestroyBufferArray(CTableauDeBuffer* p0);
+        internal static unsafe void DestroyBufferArray(CTableauDeBuffer* p0)
+        {
+            for (int i = 0; i < p0->m_nNombre; i++)
+            {
+                Marshal.FreeHGlobal((IntPtr)p0->m_ppBuffers[i]);
+            }
+            Marshal.FreeHGlobal((IntPtr)p0->m_ppBuffers);
+            p0->m_ppBuffers = null;
+            p0->m_nNombre = 0;
+        }
 
-        [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+        [MethodImpl(MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity()]
-        internal extern static unsafe void ClearError(CXError* p0);
+        internal static unsafe void ClearError(CXError* p0)
+        {
+            DestroyTString(&p0->m_sMessage);
+        }
 
         internal static void ThrowOutOfMemory()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using VM.Externe;
 
 namespace WLangage.Runtime
 {
@@ -73,6 +74,14 @@ namespace WLangage.Runtime
 			AddParam(src);
 			AddParam(args);
 			ExecuteDelegate(null);
+		}
+
+		unsafe protected object ExecuteDelegate(Type p_return_type)
+		{
+			Module1.ExecuteVM(Module1.ckn(Module1.ark), m_nMethodID.ToPointer(), m_nObjectID.ToPointer(), Module1.aqt);
+			object result = (p_return_type != null) ? Marshalling.GetValeurRetour(Module1.aqt, p_return_type, (IVMExterne*)Module1.ark) : null;
+			LiaisonInstance.TermineAppel();
+			return result;
 		}
 
 		protected void Exit()

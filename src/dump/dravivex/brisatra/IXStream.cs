@@ -5,4 +5,15 @@ using System.Runtime.InteropServices;
 internal struct IXStream
 {
 	private long data;
+
+	internal enum eACCESS
+	{
+	}
+
+	internal enum eSEEK
+	{
+		BEGIN,
+		CURRENT,
+		END
+	}
 }

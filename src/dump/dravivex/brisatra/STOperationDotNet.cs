@@ -4,5 +4,6 @@ using System.Runtime.InteropServices;
 [StructLayout(LayoutKind.Sequential, Size = 16), NativeCppClass]
 internal struct STOperationDotNet
 {
-	private long data;
+	internal unsafe char* m_pszOperateur;
+	internal CTString m_sErreur;
 }

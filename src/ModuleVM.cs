@@ -1,0 +1,77 @@
+using System;
+using System.Runtime.InteropServices;
+using VM.Externe;
+
+/// <summary>
+/// The module's globals and its link to the VM module, whose functions it reaches as exports.
+/// </summary>
+internal partial class Module1
+{
+        /// <summary>
+        /// The link to the VM: its first byte is 0 while the VM runs and may release objects, then comes the VM module's handle.
+        /// </summary>
+        internal static unsafe void* ark;
+
+        /// <summary>
+        /// The parameters of the pending call.
+        /// </summary>
+        internal static unsafe CParamList* aqt;
+
+        internal static unsafe void gInitModule()
+        {
+            ark = @new(16uL);
+            *(byte*)ark = 1;
+            ((IntPtr*)ark)[1] = IntPtr.Zero;
+            aqt = cnn((CParamList*)@new(24uL));
+            AppDomain.CurrentDomain.ProcessExit += OnProcessExit;
+        }
+
+        internal static unsafe void gTermModule()
+        {
+            AppDomain.CurrentDomain.ProcessExit -= OnProcessExit;
+            DeleteParamList(aqt);
+            aqt = null;
+            delete(ark, 16uL);
+            ark = null;
+        }
+
+        internal static unsafe void LoadVM(void* pLiaison, string psVM)
+        {
+            if (((IntPtr*)pLiaison)[1] == IntPtr.Zero)
+            {
+                ((IntPtr*)pLiaison)[1] = NativeLibrary.Load(psVM);
+            }
+        }
+
+        internal static unsafe void* GetVMExport(void* pLiaison, string sNom)
+        {
+            return NativeLibrary.GetExport(((IntPtr*)pLiaison)[1], sNom).ToPointer();
+        }
+
+        internal static unsafe IContexteExecution* ckn(void* pLiaison)
+        {
+            return ((delegate* unmanaged<IContexteExecution*>)GetVMExport(pLiaison, "wdvm_Contexte"))();
+        }
+
+        internal static unsafe void cno(void* pLiaison)
+        {
+            if (*(byte*)pLiaison == 0)
+            {
+                ((delegate* unmanaged<void>)GetVMExport(pLiaison, "wdvm_Termine"))();
+                *(byte*)pLiaison = 1;
+            }
+        }
+
+        internal static unsafe void ckq(void* pLiaison, int nContexte, void* pObjet)
+        {
+            ((delegate* unmanaged<int, void*, void>)GetVMExport(pLiaison, "wdvm_Libere"))(nContexte, pObjet);
+        }
+
+        /// <summary>
+        /// The VM runs a procedure (or the method of an object) on a parameter list.
+        /// </summary>
+        internal static unsafe void ExecuteVM(IContexteExecution* pContexte, void* pProcedure, void* pObjet, CParamList* pParametres)
+        {
+            ((delegate* unmanaged<IContexteExecution*, void*, void*, CParamList*, void>)GetVMExport(ark, "wdvm_Appelle"))(pContexte, pProcedure, pObjet, pParametres);
+        }
+}

@@ -1,0 +1,8 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+[StructLayout(LayoutKind.Sequential, Size = 32), NativeCppClass]
+internal struct CDotNetConstructor
+{
+	internal ScopeHandle m_hConstructeur;
+}

@@ -1,0 +1,8 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+[StructLayout(LayoutKind.Sequential, Size = 16), NativeCppClass]
+internal struct CDotNetFinder
+{
+	internal PathBufferArray m_tabChemins;
+}
