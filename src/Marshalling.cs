@@ -53,6 +53,10 @@ namespace WLangage.Runtime
 			{
 				return new string(*(char**)pVal);
 			}
+			if (type == typeof(char))
+			{
+				return *(char*)pVal;
+			}
 			if (type == typeof(decimal))
 			{
 				return decimal.FromOACurrency(*(long*)pVal);

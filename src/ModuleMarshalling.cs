@@ -77,6 +77,9 @@ internal partial class Module1
                     *(IntPtr*)pVal = Marshal.StringToHGlobalUni((string)pObject);
                     *pbSpecial = 1;
                     break;
+                case 81:
+                    *(char*)pVal = (char)pObject;
+                    break;
                 case 26:
                     *(long*)pVal = ((DateTime)pObject).ToBinary();
                     break;

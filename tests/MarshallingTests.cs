@@ -15,7 +15,7 @@ public unsafe class MarshallingTests
 	[Fact]
 	public void ValuesPassedToWLangageComeBackEqualAndOfTheirType()
 	{
-		object[] values = { true, 42, 42L, 2.5, 12.34m, new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc), "héllo", new List<int> { 1 } };
+		object[] values = { true, 42, 42L, 2.5, 12.34m, new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc), "héllo", 'é', new List<int> { 1 } };
 		using Parameters parameters = new Parameters(null);
 		foreach (object value in values)
 		{
