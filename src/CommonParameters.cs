@@ -30,7 +30,11 @@ namespace WLangage.Runtime
 
 		unsafe protected void ReleaseAndDelete()
 		{
-			Module1.DeleteParamList(m_Parametres);
+			if (m_Parametres != null)
+			{
+				Module1.DeleteParamList(m_Parametres);
+				m_Parametres = null;
+			}
 		}
 
 		unsafe protected CommonParameters(IVMExterne* vm)

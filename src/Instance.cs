@@ -26,9 +26,10 @@ namespace WLangage.Runtime
 
 		unsafe private void ReleaseObjet()
 		{
-			if (Module1.ark != null && *(byte*)Module1.ark == 0)
+			if (Module1.ark != null && *(byte*)Module1.ark == 0 && m_HandleObjet != null)
 			{
 				Module1.ckq(Module1.ark, m_HandleContexte, m_HandleObjet);
+				m_HandleObjet = null;
 			}
 			GC.KeepAlive(this);
 		}

@@ -61,9 +61,10 @@ namespace WLangage.Runtime
 
 		unsafe private void ReleaseObjetWL()
 		{
-			if (Module1.ark != null && *(byte*)Module1.ark == 0)
+			if (Module1.ark != null && *(byte*)Module1.ark == 0 && m_HandleObjetWL != null)
 			{
 				Module1.ckq(Module1.ark, m_HandleContexte, m_HandleObjetWL);
+				m_HandleObjetWL = null;
 			}
 			GC.KeepAlive(this);
 		}

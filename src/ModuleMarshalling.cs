@@ -42,7 +42,8 @@ internal partial class Module1
         internal static unsafe void AddNativeValue(CParamList* pThis, object pObject, IVMExterne* vm)
         {
             pThis->m_pValeurs = (CAny*)Marshal.ReAllocHGlobal((IntPtr)pThis->m_pValeurs, (IntPtr)((pThis->m_nNombre + 1) * sizeof(CAny)));
-            SetNativeValue(&pThis->m_pValeurs[pThis->m_nNombre++], pObject, vm);
+            SetNativeValue(&pThis->m_pValeurs[pThis->m_nNombre], pObject, vm);
+            pThis->m_nNombre++;
         }
 
         internal static unsafe void SetNativeValue(CAny* pValeur, object pObject, IVMExterne* vm)

@@ -69,6 +69,11 @@ public unsafe class CallTests
 		source.Raise();
 		Assert.Equal("2:72,72;2:72,72;", new string((sbyte*)Vm.Export("wdvm_releve")));
 		Assert.Equal(0, Module1.aqt->m_nNombre);
+		for (int i = 0; i < 600; i++)
+		{
+			source.Raise();
+		}
+		Assert.Equal(4095, new string((sbyte*)Vm.Export("wdvm_releve")).Length);
 	}
 
 	[Fact]

@@ -38,8 +38,11 @@ public unsafe class MarshallingTests
 		parameters.AddParameter("");
 		Assert.Null(parameters.GetParameter(0));
 		Assert.Equal("", parameters.GetParameter(1));
+		Assert.Throws<OverflowException>(() => parameters.AddParameter(decimal.MaxValue));
+		Assert.Equal(2, parameters.m_Parametres->m_nNombre);
 		Module1.SetNativeValue(parameters.m_Parametres->m_pRetour, 5, null);
 		Assert.Equal(5L, parameters.GetReturnValue(typeof(long)));
+		parameters.Dispose();
 	}
 
 	[Fact]

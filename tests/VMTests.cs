@@ -39,7 +39,9 @@ public unsafe class VMTests
 	{
 		int context = Vm.Start();
 		int released = Vm.Released;
-		new Instance(context, (void*)0x1234).Dispose();
+		var instance = new Instance(context, (void*)0x1234);
+		instance.Dispose();
+		instance.Dispose();
 		Assert.Equal(released + 1, Vm.Released);
 
 		LiaisonInstance.TermVM();

@@ -11,7 +11,7 @@ typedef void (*PROCEDURE)(void* objet, CParamList* params);
 
 static int g_ouvert, g_contextes, g_contexte;
 int wdvm_liberes;          /* objects the VM released */
-char wdvm_releve[4096];    /* what wdvm_Releve received */
+char wdvm_releve[4096];    /* what wdvm_Releve received, as much as fits */
 
 static int existe(const char* chemin)
 {
@@ -103,10 +103,10 @@ void wdvm_Concatene(void* objet, CParamList* params)
 
 void wdvm_Releve(void* objet, CParamList* params)
 {
-	char* fin = wdvm_releve + strlen(wdvm_releve);
-	fin += sprintf(fin, "%d:", params->nombre);
-	for (int i = 0; i < params->nombre; i++) fin += sprintf(fin, i ? ",%d" : "%d", params->valeurs[i].type);
-	strcpy(fin, ";");
+	char* fin = wdvm_releve + strlen(wdvm_releve), * bout = wdvm_releve + sizeof wdvm_releve;
+	snprintf(fin, bout - fin, "%d:", params->nombre);
+	for (int i = 0; i < params->nombre; i++) fin += strlen(fin), snprintf(fin, bout - fin, i ? ",%d" : "%d", params->valeurs[i].type);
+	fin += strlen(fin), snprintf(fin, bout - fin, ";");
 	params->retour->type = 8;
 	params->retour->valeur = params->nombre;
 }
