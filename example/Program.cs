@@ -42,7 +42,7 @@ unsafe
 	Console.WriteLine($"Event handled, the procedure received: {new string((sbyte*)Export("wdvm_releve"))}");
 	GlobalProcedure.Prepare();
 	GlobalProcedure.AddParam("un");
-	Console.WriteLine($"Global procedure call pending with {Module1.aqt->m_nNombre} parameter");
+	Console.WriteLine($"Global procedure call pending with {Module1.pendingCallParameters->m_nNombre} parameter");
 
 	// .NET services for the VM: load an assembly, find a type, create and compute instances.
 	CXError error = default;

@@ -47,7 +47,7 @@ namespace WLangage.Runtime
 			{
 				if (ptr != null)
 				{
-					result = Module1.cnn(ptr);
+					result = Module1.InitParamList(ptr);
 					flag = true;
 				}
 				else

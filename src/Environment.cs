@@ -22,39 +22,39 @@ namespace WLangage.Runtime
 		{
 			if (m_ContexteExecutionGlobal == null)
 			{
-				m_ContexteExecutionGlobal = new ExecutionContext(Module1.ckn(Module1.ark));
+				m_ContexteExecutionGlobal = new ExecutionContext(Module1.GetVMContext(Module1.vmLink));
 			}
 			return m_ContexteExecutionGlobal;
 		}
 
 		unsafe internal static AssemblyContext CreateAssemblyContext(string psVM, string psWDL, int nLanguage)
 		{
-			Module1.LoadVM(Module1.ark, psVM);
+			Module1.LoadVM(Module1.vmLink, psVM);
 			int handle;
 			fixed (byte* pWDL = Encoding.UTF8.GetBytes(psWDL + "\0"))
 			{
-				handle = ((delegate* unmanaged<byte*, int, int>)Module1.GetVMExport(Module1.ark, "wdvm_Ouvre"))(pWDL, nLanguage);
+				handle = ((delegate* unmanaged<byte*, int, int>)Module1.GetVMExport(Module1.vmLink, "wdvm_Ouvre"))(pWDL, nLanguage);
 			}
 			if (handle == 0)
 			{
 				throw new FileNotFoundException("The WDL library cannot be opened: " + psWDL, psWDL);
 			}
-			*(byte*)Module1.ark = 0;
+			*(byte*)Module1.vmLink = 0;
 			return new AssemblyContext(handle);
 		}
 
 		unsafe internal static int Execute(string psVM, string psWDL, int nLanguage, string psWDP)
 		{
-			Module1.LoadVM(Module1.ark, psVM);
+			Module1.LoadVM(Module1.vmLink, psVM);
 			fixed (byte* pWDL = Encoding.UTF8.GetBytes(psWDL + "\0"), pWDP = Encoding.UTF8.GetBytes(psWDP + "\0"))
 			{
-				return ((delegate* unmanaged<byte*, int, byte*, int>)Module1.GetVMExport(Module1.ark, "wdvm_Execute"))(pWDL, nLanguage, pWDP);
+				return ((delegate* unmanaged<byte*, int, byte*, int>)Module1.GetVMExport(Module1.vmLink, "wdvm_Execute"))(pWDL, nLanguage, pWDP);
 			}
 		}
 
 		unsafe public static void Terminate()
 		{
-			Module1.cno(Module1.ark);
+			Module1.TerminateVM(Module1.vmLink);
 		}
 	}
 }

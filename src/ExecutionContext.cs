@@ -17,7 +17,7 @@ namespace WLangage.Runtime
 
 		unsafe public Parameters CreateParameters()
 		{
-			return new Parameters((IVMExterne*)Module1.ark);
+			return new Parameters((IVMExterne*)Module1.vmLink);
 		}
 
 		unsafe internal object ExecuteDelegate(void* delegue, Parameters parameters, Type p_return_type)

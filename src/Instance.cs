@@ -26,9 +26,9 @@ namespace WLangage.Runtime
 
 		unsafe private void ReleaseObjet()
 		{
-			if (Module1.ark != null && *(byte*)Module1.ark == 0 && m_HandleObjet != null)
+			if (Module1.vmLink != null && *(byte*)Module1.vmLink == 0 && m_HandleObjet != null)
 			{
-				Module1.ckq(Module1.ark, m_HandleContexte, m_HandleObjet);
+				Module1.ReleaseVMObject(Module1.vmLink, m_HandleContexte, m_HandleObjet);
 				m_HandleObjet = null;
 			}
 			GC.KeepAlive(this);

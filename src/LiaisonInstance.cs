@@ -40,17 +40,17 @@ namespace WLangage.Runtime
 
 		unsafe public static void PrepareAppel()
 		{
-			Module1.ckp(Module1.aqt);
+			Module1.ClearParamList(Module1.pendingCallParameters);
 		}
 
 		unsafe public static void AddParam(object oVal)
 		{
-			Module1.AddNativeValue(Module1.aqt, oVal, (IVMExterne*)Module1.ark);
+			Module1.AddNativeValue(Module1.pendingCallParameters, oVal, (IVMExterne*)Module1.vmLink);
 		}
 
 		unsafe public static void TermineAppel()
 		{
-			Module1.ckp(Module1.aqt);
+			Module1.ClearParamList(Module1.pendingCallParameters);
 		}
 
 		unsafe private LiaisonInstance(int handle_contexte_assemblage, void* handle_objet_WL)
@@ -61,9 +61,9 @@ namespace WLangage.Runtime
 
 		unsafe private void ReleaseObjetWL()
 		{
-			if (Module1.ark != null && *(byte*)Module1.ark == 0 && m_HandleObjetWL != null)
+			if (Module1.vmLink != null && *(byte*)Module1.vmLink == 0 && m_HandleObjetWL != null)
 			{
-				Module1.ckq(Module1.ark, m_HandleContexte, m_HandleObjetWL);
+				Module1.ReleaseVMObject(Module1.vmLink, m_HandleContexte, m_HandleObjetWL);
 				m_HandleObjetWL = null;
 			}
 			GC.KeepAlive(this);

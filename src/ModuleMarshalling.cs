@@ -8,7 +8,7 @@ using VM.Externe;
 /// </summary>
 internal partial class Module1
 {
-        internal static unsafe CParamList* cnn(CParamList* pThis)
+        internal static unsafe CParamList* InitParamList(CParamList* pThis)
         {
             pThis->m_pValeurs = null;
             pThis->m_nNombre = 0;
@@ -20,7 +20,7 @@ internal partial class Module1
         /// <summary>
         /// Empties a parameter list and its return value, freeing what they own.
         /// </summary>
-        internal static unsafe void ckp(CParamList* pThis)
+        internal static unsafe void ClearParamList(CParamList* pThis)
         {
             for (int i = 0; i < pThis->m_nNombre; i++)
             {
@@ -34,7 +34,7 @@ internal partial class Module1
 
         internal static unsafe void DeleteParamList(CParamList* pThis)
         {
-            ckp(pThis);
+            ClearParamList(pThis);
             delete(pThis->m_pRetour, (ulong)sizeof(CAny));
             delete(pThis, 24uL);
         }

@@ -10,29 +10,29 @@ internal partial class Module1
         /// <summary>
         /// The link to the VM: its first byte is 0 while the VM runs and may release objects, then comes the VM module's handle.
         /// </summary>
-        internal static unsafe void* ark;
+        internal static unsafe void* vmLink;
 
         /// <summary>
         /// The parameters of the pending call.
         /// </summary>
-        internal static unsafe CParamList* aqt;
+        internal static unsafe CParamList* pendingCallParameters;
 
         internal static unsafe void gInitModule()
         {
-            ark = @new(16uL);
-            *(byte*)ark = 1;
-            ((IntPtr*)ark)[1] = IntPtr.Zero;
-            aqt = cnn((CParamList*)@new(24uL));
+            vmLink = @new(16uL);
+            *(byte*)vmLink = 1;
+            ((IntPtr*)vmLink)[1] = IntPtr.Zero;
+            pendingCallParameters = InitParamList((CParamList*)@new(24uL));
             AppDomain.CurrentDomain.ProcessExit += OnProcessExit;
         }
 
         internal static unsafe void gTermModule()
         {
             AppDomain.CurrentDomain.ProcessExit -= OnProcessExit;
-            DeleteParamList(aqt);
-            aqt = null;
-            delete(ark, 16uL);
-            ark = null;
+            DeleteParamList(pendingCallParameters);
+            pendingCallParameters = null;
+            delete(vmLink, 16uL);
+            vmLink = null;
         }
 
         internal static unsafe void LoadVM(void* pLiaison, string psVM)
@@ -48,12 +48,12 @@ internal partial class Module1
             return NativeLibrary.GetExport(((IntPtr*)pLiaison)[1], sNom).ToPointer();
         }
 
-        internal static unsafe IContexteExecution* ckn(void* pLiaison)
+        internal static unsafe IContexteExecution* GetVMContext(void* pLiaison)
         {
             return ((delegate* unmanaged<IContexteExecution*>)GetVMExport(pLiaison, "wdvm_Contexte"))();
         }
 
-        internal static unsafe void cno(void* pLiaison)
+        internal static unsafe void TerminateVM(void* pLiaison)
         {
             if (*(byte*)pLiaison == 0)
             {
@@ -62,7 +62,7 @@ internal partial class Module1
             }
         }
 
-        internal static unsafe void ckq(void* pLiaison, int nContexte, void* pObjet)
+        internal static unsafe void ReleaseVMObject(void* pLiaison, int nContexte, void* pObjet)
         {
             ((delegate* unmanaged<int, void*, void>)GetVMExport(pLiaison, "wdvm_Libere"))(nContexte, pObjet);
         }
@@ -72,6 +72,6 @@ internal partial class Module1
         /// </summary>
         internal static unsafe void ExecuteVM(IContexteExecution* pContexte, void* pProcedure, void* pObjet, CParamList* pParametres)
         {
-            ((delegate* unmanaged<IContexteExecution*, void*, void*, CParamList*, void>)GetVMExport(ark, "wdvm_Appelle"))(pContexte, pProcedure, pObjet, pParametres);
+            ((delegate* unmanaged<IContexteExecution*, void*, void*, CParamList*, void>)GetVMExport(vmLink, "wdvm_Appelle"))(pContexte, pProcedure, pObjet, pParametres);
         }
 }

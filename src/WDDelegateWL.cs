@@ -78,8 +78,8 @@ namespace WLangage.Runtime
 
 		unsafe protected object ExecuteDelegate(Type p_return_type)
 		{
-			Module1.ExecuteVM(Module1.ckn(Module1.ark), m_nMethodID.ToPointer(), m_nObjectID.ToPointer(), Module1.aqt);
-			object result = (p_return_type != null) ? Marshalling.GetValeurRetour(Module1.aqt, p_return_type, (IVMExterne*)Module1.ark) : null;
+			Module1.ExecuteVM(Module1.GetVMContext(Module1.vmLink), m_nMethodID.ToPointer(), m_nObjectID.ToPointer(), Module1.pendingCallParameters);
+			object result = (p_return_type != null) ? Marshalling.GetValeurRetour(Module1.pendingCallParameters, p_return_type, (IVMExterne*)Module1.vmLink) : null;
 			LiaisonInstance.TermineAppel();
 			return result;
 		}

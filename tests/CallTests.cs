@@ -68,7 +68,7 @@ public unsafe class CallTests
 		source.Raise();
 		source.Raise();
 		Assert.Equal("2:72,72;2:72,72;", new string((sbyte*)Vm.Export("wdvm_releve")));
-		Assert.Equal(0, Module1.aqt->m_nNombre);
+		Assert.Equal(0, Module1.pendingCallParameters->m_nNombre);
 		for (int i = 0; i < 600; i++)
 		{
 			source.Raise();
@@ -84,9 +84,9 @@ public unsafe class CallTests
 		GlobalProcedure.AddParam(1);
 		GlobalProcedure.AddParam("deux");
 		GlobalProcedure.AddParam(3.5m);
-		Assert.Equal(3, Module1.aqt->m_nNombre);
-		Assert.Equal(new object[] { 1, "deux", 3.5m }, new[] { 0, 1, 2 }.Select(i => Marshalling.GetParametre(Module1.aqt, i, null)));
+		Assert.Equal(3, Module1.pendingCallParameters->m_nNombre);
+		Assert.Equal(new object[] { 1, "deux", 3.5m }, new[] { 0, 1, 2 }.Select(i => Marshalling.GetParametre(Module1.pendingCallParameters, i, null)));
 		GlobalProcedure.Prepare();
-		Assert.Equal(0, Module1.aqt->m_nNombre);
+		Assert.Equal(0, Module1.pendingCallParameters->m_nNombre);
 	}
 }

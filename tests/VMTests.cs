@@ -12,12 +12,12 @@ public unsafe class VMTests
 		Assert.True(first > 0);
 		Assert.NotEqual(first, second);
 		Assert.True(WLangage.Runtime.Environment.GetGlobalExecutionContext() != null);
-		Assert.Equal(0, *(byte*)Module1.ark);
+		Assert.Equal(0, *(byte*)Module1.vmLink);
 
 		LiaisonInstance.TermVM();
-		Assert.Equal(1, *(byte*)Module1.ark);
+		Assert.Equal(1, *(byte*)Module1.vmLink);
 		Assert.True(Vm.Start() > 0);
-		Assert.Equal(0, *(byte*)Module1.ark);
+		Assert.Equal(0, *(byte*)Module1.vmLink);
 	}
 
 	[Fact]
