@@ -67,51 +67,51 @@ internal partial class Module1
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity()]
-        internal static unsafe void DestroyNativeString(NativeString* p0)
+        internal static unsafe void DestroyNativeString(NativeString* pThis)
         {
-            Marshal.FreeHGlobal((IntPtr)p0->m_psz);
-            p0->m_psz = null;
+            Marshal.FreeHGlobal((IntPtr)pThis->m_psz);
+            pThis->m_psz = null;
         }
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity()]
-        internal static unsafe void* @new(ulong p0)
+        internal static unsafe void* @new(ulong nSize)
         {
-            return (void*)Marshal.AllocHGlobal((IntPtr)(long)p0);
+            return (void*)Marshal.AllocHGlobal((IntPtr)nSize);
         }
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity()]
-        internal static unsafe void DestroyTString(CTString* p0)
+        internal static unsafe void DestroyTString(CTString* pThis)
         {
-            DestroyNativeString((NativeString*)p0);
+            DestroyNativeString((NativeString*)pThis);
         }
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity()]
-        internal static unsafe void delete(void* p0, ulong p1)
+        internal static unsafe void delete(void* pBlock, ulong nSize)
         {
-            Marshal.FreeHGlobal((IntPtr)p0);
+            Marshal.FreeHGlobal((IntPtr)pBlock);
         }
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity()]
-        internal static unsafe void DestroyBufferArray(CTableauDeBuffer* p0)
+        internal static unsafe void DestroyBufferArray(CTableauDeBuffer* pThis)
         {
-            for (int i = 0; i < p0->m_nNombre; i++)
+            for (int i = 0; i < pThis->m_nNombre; i++)
             {
-                Marshal.FreeHGlobal((IntPtr)p0->m_ppBuffers[i]);
+                Marshal.FreeHGlobal((IntPtr)pThis->m_ppBuffers[i]);
             }
-            Marshal.FreeHGlobal((IntPtr)p0->m_ppBuffers);
-            p0->m_ppBuffers = null;
-            p0->m_nNombre = 0;
+            Marshal.FreeHGlobal((IntPtr)pThis->m_ppBuffers);
+            pThis->m_ppBuffers = null;
+            pThis->m_nNombre = 0;
         }
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity()]
-        internal static unsafe void ClearError(CXError* p0)
+        internal static unsafe void ClearError(CXError* pThis)
         {
-            DestroyTString(&p0->m_sMessage);
+            DestroyTString(&pThis->m_sMessage);
         }
 
         internal static void ThrowOutOfMemory()
@@ -575,17 +575,17 @@ internal partial class Module1
         {
             CDotNetInstance* ptr = null;
             CDotNetInstance* instance;
-            CDotNetType* ptr3 = null;
+            CDotNetType* ptrType = null;
             CDotNetType* result;
             object obj = Enum.ToObject(pclNetType, nValeur);
-            ptr3 = (CDotNetType*)@new(64uL);
+            ptrType = (CDotNetType*)@new(64uL);
             try
             {
-                result = ((ptr3 != null) ? InitDotNetType(ptr3, pclNetType) : null);
+                result = ((ptrType != null) ? InitDotNetType(ptrType, pclNetType) : null);
             }
             catch
             {
-                delete(ptr3, 64uL);
+                delete(ptrType, 64uL);
                 throw;
             }
             if (result == null)
@@ -708,11 +708,11 @@ internal partial class Module1
         {
             CDotNetType* ptr = null;
             CDotNetInstance* result;
-            CDotNetInstance* ptr3 = (CDotNetInstance*)@new(40uL);
+            CDotNetInstance* ptrInstance = (CDotNetInstance*)@new(40uL);
             try
             {
-                CDotNetType* result2;
-                if (ptr3 == null)
+                CDotNetType* pclType;
+                if (ptrInstance == null)
                 {
                     result = null;
                 }
@@ -721,19 +721,19 @@ internal partial class Module1
                     ptr = (CDotNetType*)@new(64uL);
                     try
                     {
-                        result2 = ((ptr != null) ? InitDotNetType(ptr, pException.GetType()) : null);
+                        pclType = ((ptr != null) ? InitDotNetType(ptr, pException.GetType()) : null);
                     }
                     catch
                     {
                         delete(ptr, 64uL);
                         throw;
                     }
-                    result = InitDotNetInstance(ptr3, result2);
+                    result = InitDotNetInstance(ptrInstance, pclType);
                 }
             }
             catch
             {
-                delete(ptr3, 40uL);
+                delete(ptrInstance, 40uL);
                 throw;
             }
             SetInstanceObject(result, pException);
