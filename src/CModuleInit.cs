@@ -33,7 +33,7 @@ internal class CModuleInit : IDisposable
 	public void Dispose()
 	{
 		Dispose(true);
-		GC.SuppressFinalize(((object)this));
+		GC.SuppressFinalize(this);
 	}
 
 	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)

@@ -71,7 +71,7 @@ namespace WLangage.Runtime
 		public void Dispose()
 		{
 			Dispose(true);
-			GC.SuppressFinalize(((object)this));
+			GC.SuppressFinalize(this);
 		}
 
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)

@@ -126,14 +126,12 @@ internal partial class Module1
 
         internal static unsafe void SetAssemblyLocation(Assembly pCallingAssembly, CTString* clstrPath)
         {
-            string location = pCallingAssembly.Location;
-            SetTString(clstrPath, location);
+            SetTString(clstrPath, pCallingAssembly.Location);
         }
 
         internal static unsafe void SetExceptionText(CTString* cszMessage, Exception pEx)
         {
-            string s = pEx.ToString();
-            SetTString(cszMessage, s);
+            SetTString(cszMessage, pEx.ToString());
         }
 
         internal static unsafe void SetExceptionMessage(CTString* cszMessage, Exception pEx)
@@ -143,10 +141,8 @@ internal partial class Module1
 
         internal static unsafe ushort WriteDecimal(void* pVal, decimal stDecimal)
         {
-            ushort result;
             *(long*)pVal = DecimalToNative(stDecimal);
-            result = 13;
-            return result;
+            return 13;
         }
 
         internal static unsafe string PtrToString(sbyte* pszIn)
@@ -325,10 +321,7 @@ internal partial class Module1
 
         internal static unsafe int HasDotNetType(CDotNetAssembly* t, char* pszTypeName)
         {
-            int result;
-            Type type = FindType(t, pszTypeName);
-            result = ((type != null) ? 1 : 0);
-            return result;
+            return (FindType(t, pszTypeName) != null) ? 1 : 0;
         }
 
         [SecuritySafeCritical()]
@@ -566,8 +559,7 @@ internal partial class Module1
 
         internal static unsafe int FindAssemblies(CDotNetFinder* t, char* pszDir)
         {
-            string dir = PtrToString(pszDir);
-            ScanDirectory(t, dir, false, true);
+            ScanDirectory(t, PtrToString(pszDir), false, true);
             return 1;
         }
 
@@ -979,8 +971,7 @@ internal partial class Module1
 
         internal static SeekOrigin ToSeekOrigin(IXStream.eSEEK eMethod)
         {
-            SeekOrigin result = (SeekOrigin)((eMethod != IXStream.eSEEK.BEGIN) ? ((eMethod == IXStream.eSEEK.CURRENT) ? 1 : ((eMethod == IXStream.eSEEK.END) ? 2 : 0)) : 0);
-            return result;
+            return (eMethod != IXStream.eSEEK.BEGIN) ? ((eMethod == IXStream.eSEEK.CURRENT) ? SeekOrigin.Current : ((eMethod == IXStream.eSEEK.END) ? SeekOrigin.End : SeekOrigin.Begin)) : SeekOrigin.Begin;
         }
 
         [SecuritySafeCritical()]
@@ -1105,16 +1096,7 @@ internal partial class Module1
         [return: MarshalAs(UnmanagedType.U1)]
         internal static bool IsInitialized()
         {
-            int result;
-            if (GetCachedValue() != null)
-            {
-                result = 1;
-            }
-            else
-            {
-                result = 0;
-            }
-            return (byte)result != 0;
+            return GetCachedValue() != null;
         }
 
         [DebuggerStepThrough()]
@@ -1202,9 +1184,8 @@ internal partial class Module1
         [SecurityCritical()]
         internal static unsafe int _initatexit_m()
         {
-            bool flag = true;
             int result = 0;
-            if (BeginInitialization() == flag)
+            if (BeginInitialization())
             {
                 System.IntPtr intPtr = Marshal.AllocHGlobal(256);
                 onExitBegin = (delegate*<void>*)Module1.EncodePointer((void*)intPtr);
@@ -1219,8 +1200,7 @@ internal partial class Module1
         [SecurityCritical()]
         internal static unsafe int _initatexit_app_domain()
         {
-            bool flag = true;
-            if (BeginInitialization() == flag)
+            if (BeginInitialization())
             {
                 System.IntPtr intPtr = Marshal.AllocHGlobal(256);
                 __onexitbegin_app_domain = (delegate*<void>*)Module1.EncodePointer((void*)intPtr);
@@ -1232,7 +1212,7 @@ internal partial class Module1
 
         internal static void ThrowNestedLoadError(Exception innerException, Exception nestedException)
         {
-            throw new ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+            throw new ModuleLoadExceptionHandlerException(ModuleLoadException.Nested, innerException, nestedException);
         }
 
         internal static void ThrowModuleLoadError(string errorMessage)
@@ -1272,16 +1252,7 @@ internal partial class Module1
         [return: MarshalAs(UnmanagedType.U1)]
         internal static bool ShouldRunShutdown()
         {
-            int result;
-            if ((IsDefaultDomainLoaded() && !exitCallbackPending) || (IsNativeStartupNeeded() && !vtablesInitialized && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized))
-            {
-                result = 1;
-            }
-            else
-            {
-                result = 0;
-            }
-            return (byte)result != 0;
+            return (IsDefaultDomainLoaded() && !exitCallbackPending) || (IsNativeStartupNeeded() && !vtablesInitialized && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -1431,9 +1402,8 @@ internal partial class Module1
                 }
                 InitializeLanguageSupportCore(_This);
             }
-            catch (Exception ex)
+            catch (Exception nestedException)
             {
-                Exception nestedException = ex;
                 if (flag)
                 {
                     HandleUnloadFailure(_This, nestedException);
